@@ -12,6 +12,7 @@ using LandaTia.DirectPTZ.Adapters.Cameras.Http;
 using LandaTia.DirectPTZ.Adapters.Cameras.Onvif;
 using LandaTia.DirectPTZ.Adapters.Controllers;
 using LandaTia.DirectPTZ.Commands;
+using LandaTia.DirectPTZ.Configuration;
 using LandaTia.DirectPTZ.Adapters.Controllers.Joystick;
 
 namespace LandaTia.DirectPTZ
@@ -602,9 +603,7 @@ namespace LandaTia.DirectPTZ
         /// </summary>
         public void AddStartupEntry()
         {
-            // OpenSubKey returns null if the Run key is missing, and SetValue then throws; unlike
-            // removal, there is no null check here.
-            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(REG_RUN_SUBKEY, true))
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(REG_RUN_SUBKEY))
             {
                 key.SetValue(REG_KEY_NAME, Application.ExecutablePath);
             }

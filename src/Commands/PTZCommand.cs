@@ -5,7 +5,7 @@ namespace LandaTia.DirectPTZ.Commands
     /// <summary>
     /// Indicates command type.
     /// </summary>
-    public enum PTZCommandType
+    public enum PTZCommandType1
     {
         /// <summary>
         /// Absolute positioning command in normalized coordinates.

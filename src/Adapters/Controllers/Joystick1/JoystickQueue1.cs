@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using JoystickPacket1 = LandaTia.DirectPTZ.Adapters.Controllers.Joystick.JoystickPacket;
+using PacketCreator1 = LandaTia.DirectPTZ.Adapters.Controllers.Joystick.PacketCreator;
 
 
 namespace LandaTia.DirectPTZ.Adapters.Controllers.Joystick1

@@ -1,0 +1,28 @@
+/* Stands in for the modem lines (DTR/RTS/CTS...) that a real serial port has
+   and a pty lacks: LD_PRELOAD it so Mono's SerialPort.Open() works on ptys. */
+#define _GNU_SOURCE
+#include <dlfcn.h>
+#include <errno.h>
+#include <stdarg.h>
+#include <sys/ioctl.h>
+
+int ioctl(int fd, unsigned long req, ...)
+{
+    static int (*real)(int, unsigned long, ...);
+    va_list ap;
+    va_start(ap, req);
+    void *arg = va_arg(ap, void *);
+    va_end(ap);
+    if (!real)
+        real = (int (*)(int, unsigned long, ...))dlsym(RTLD_NEXT, "ioctl");
+    int r = real(fd, req, arg);
+    if (r == -1 && errno == ENOTTY && (req == TIOCMGET || req == TIOCMSET
+                                       || req == TIOCMBIS || req == TIOCMBIC))
+    {
+        if (req == TIOCMGET && arg)
+            *(int *)arg = 0;
+        errno = 0;
+        return 0;
+    }
+    return r;
+}
