@@ -79,14 +79,6 @@ namespace CameraStub
         }
 
         /// <summary>
-        /// The port this camera listens on.
-        /// </summary>
-        public int Port
-        {
-            get { return port; }
-        }
-
-        /// <summary>
         /// Starts listening; requests are answered on pool threads.
         /// </summary>
         public void Start()

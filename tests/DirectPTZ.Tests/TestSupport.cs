@@ -61,7 +61,7 @@ namespace LandaTia.DirectPTZ.Tests
         public CameraConfig Config;
         private CameraServer server;
 
-        public Camera(string interfaceName, string id = "1")
+        public Camera(string interfaceName)
         {
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
@@ -69,7 +69,7 @@ namespace LandaTia.DirectPTZ.Tests
             probe.Stop();
             server = new CameraServer(port, "admin", "secret", Lines);
             server.Start();
-            Config = new CameraConfig() { CheckBox = "True", ID = id, IP = "127.0.0.1:" + port, Username = "admin", Password = "secret", Interface = interfaceName };
+            Config = new CameraConfig() { CheckBox = "True", ID = "1", IP = "127.0.0.1:" + port, Username = "admin", Password = "secret", Interface = interfaceName };
         }
 
         public void Dispose()
