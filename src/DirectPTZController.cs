@@ -67,6 +67,7 @@ namespace LandaTia.DirectPTZ
             commandQueue = new Queue<ICommand>();
             commandDispatcher = new BackgroundWorker();
             commandDispatcher.DoWork += this.DispatchCommand;
+            commandDispatcher.RunWorkerCompleted += this.OnDispatchCompleted;
         }
 
         /// <summary>
@@ -251,11 +252,27 @@ namespace LandaTia.DirectPTZ
                 // The queue is locked because commands come in on the controller's thread while
                 // the background worker drains them.
                 commandQueue.Enqueue(e.Command);
+                // Start the command processing worker if it's not running
+                if (!commandDispatcher.IsBusy)
+                {
+                    commandDispatcher.RunWorkerAsync();
+                }
             }
-            // Start the command processing worker if it's not running
-            if (!commandDispatcher.IsBusy)
+        }
+
+        /// <summary>
+        /// Sink for the commandDispatcher.RunWorkerCompleted event. The worker still counts as busy
+        /// between its last look at the queue and this event, so a command queued then is
+        /// dispatched here.
+        /// </summary>
+        private void OnDispatchCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            lock (commandQueue)
             {
-                commandDispatcher.RunWorkerAsync();
+                if (commandQueue.Count > 0 && !commandDispatcher.IsBusy)
+                {
+                    commandDispatcher.RunWorkerAsync();
+                }
             }
         }
 
