@@ -47,7 +47,7 @@ namespace LandaTia.DirectPTZ
             codecSelect = NewComboBox(new object[] { "Microsoft Video 1", "Xvid", "x264", "MJPEG" });
             m_objNotifyIcon = new NotifyIcon() { Icon = SystemIcons.Application, Text = "DirectPTZ", Visible = true };
 
-            DataGridView grid = new DataGridView() { Dock = DockStyle.Fill, AutoGenerateColumns = false };
+            DataGridView grid = new DataGridView() { Dock = DockStyle.Fill, AutoGenerateColumns = false, AllowUserToAddRows = false };
             grid.Columns.Add(new DataGridViewCheckBoxColumn() { CellTemplate = new CheckBoxCell(), DataPropertyName = "CheckBox", HeaderText = "Enabled", TrueValue = "True", FalseValue = "False" });
             foreach (string name in new string[] { "ID", "IP", "Username", "Password" })
             {
@@ -58,6 +58,7 @@ namespace LandaTia.DirectPTZ
             grid.Columns.Add(interfaceColumn);
             grid.DataSource = cameras;
 
+            Button addButton = new Button() { Text = "Add camera", AutoSize = true };
             Button saveButton = new Button() { Text = "Save" };
             Button deleteButton = new Button() { Text = "Delete settings", AutoSize = true };
             FlowLayoutPanel settings = new FlowLayoutPanel() { Dock = DockStyle.Top, AutoSize = true };
@@ -65,7 +66,7 @@ namespace LandaTia.DirectPTZ
             {
                 NewLabel("Baud"), Baud, NewLabel("Port"), Port, NewLabel("DVR port"), Port1, forwardBox,
                 NewLabel("Codec"), codecSelect, NewLabel("Speed"), speedBar, startupBox,
-                startButton, saveButton, deleteButton
+                startButton, addButton, saveButton, deleteButton
             });
             Controls.Add(grid);
             Controls.Add(settings);
@@ -74,6 +75,7 @@ namespace LandaTia.DirectPTZ
             ClientSize = new Size(760, 420);
 
             startButton.Click += this.OnStartClick;
+            addButton.Click += this.OnAddClick;
             saveButton.Click += this.OnSaveClick;
             deleteButton.Click += this.OnDeleteClick;
             forwardBox.CheckedChanged += this.OnForwardChanged;
@@ -176,6 +178,11 @@ namespace LandaTia.DirectPTZ
                 MessageBox.Show(ex.Message, "Start failed");
             }
             startButton.Enabled = true;
+        }
+
+        private void OnAddClick(object sender, EventArgs e)
+        {
+            cameras.Add(new CameraConfig());
         }
 
         private void OnSaveClick(object sender, EventArgs e)

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using LandaTia.DirectPTZ.Configuration;
 using Microsoft.Win32;
@@ -58,6 +59,31 @@ namespace LandaTia.DirectPTZ.Tests
                 CameraConfig camera = view.Cameras[1];
                 Assert.Equal("False,2,127.0.0.1:8084,root,pass,ONVIF 2.X", String.Join(",", camera.CheckBox, camera.ID, camera.IP, camera.Username, camera.Password, camera.Interface));
             }
+        }
+
+        [Fact]
+        public void CamerasAddedInTheWindowAreSavedWithoutABlankRow()
+        {
+            using (DirectPTZView view = new DirectPTZView())
+            {
+                view.Show();
+                Button[] buttons = view.Controls.OfType<FlowLayoutPanel>().Single().Controls.OfType<Button>().ToArray();
+                DataGridView grid = view.Controls.OfType<DataGridView>().Single();
+                buttons.Single(b => b.Text == "Add camera").PerformClick();
+                buttons.Single(b => b.Text == "Add camera").PerformClick();
+                object[][] rows = { new object[] { true, "1", "127.0.0.1:8081", "admin", "secret", "CM-816" }, new object[] { false, "2", "127.0.0.1:8082", "root", "pass", "Sony IPELA" } };
+                for (int row = 0; row < rows.Length; row++)
+                {
+                    for (int column = 0; column < rows[row].Length; column++)
+                    {
+                        grid.CurrentCell = grid.Rows[row].Cells[column];
+                        grid.CurrentCell.Value = rows[row][column];
+                    }
+                }
+                buttons.Single(b => b.Text == "Save").PerformClick();
+                Assert.Equal(2, grid.Rows.Count);
+            }
+            Assert.Equal(new string[] { "cam=True,1,127.0.0.1:8081,admin,secret,CM-816", "cam=False,2,127.0.0.1:8082,root,pass,Sony IPELA" }, File.ReadAllLines(DirectPTZController.INI_FILE_PATH).Where(line => line.StartsWith("cam=")));
         }
 
         [Fact]
