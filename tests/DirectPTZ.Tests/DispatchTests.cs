@@ -49,6 +49,7 @@ namespace LandaTia.DirectPTZ.Tests
         {
             using (DirectPTZView view = new DirectPTZView())
             {
+                view.Cameras.Clear();
                 view.Cameras.Add(new Configuration.CameraConfig() { ID = "1", IP = "camera", Interface = "Bogus" });
                 DirectPTZController controller = new DirectPTZController(view);
                 controller.ControllerAdapter = new FakeKeypad();
