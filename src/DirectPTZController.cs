@@ -134,9 +134,8 @@ namespace LandaTia.DirectPTZ
                 cameraAdapter.Start();
             }
 
-            // Handlers are added with += on every start and are never removed in Stop. Starting
-            // again on the same adapter therefore attaches a second copy, and each command is then
-            // queued twice.
+            // Handlers are added on every start and removed again in Stop, so starting again on
+            // the same adapter queues each command once.
             controllerAdapter.ControllerException += this.OnControllerException;
             controllerAdapter.CommandAvailable += this.OnCommandAvailable;
             controllerAdapter.Start();
@@ -197,6 +196,8 @@ namespace LandaTia.DirectPTZ
                 // The controller stops first, so no new commands arrive while the camera adapters
                 // are being disposed.
                 controllerAdapter.Stop();
+                controllerAdapter.ControllerException -= this.OnControllerException;
+                controllerAdapter.CommandAvailable -= this.OnCommandAvailable;
             }
             // Dispose of all cameraAdapters
             foreach (ICameraAdapter cameraAdapter in adapters.Values)
@@ -215,6 +216,8 @@ namespace LandaTia.DirectPTZ
             if (controllerAdapter != null)
             {
                 controllerAdapter.Stop();
+                controllerAdapter.ControllerException -= this.OnControllerException;
+                controllerAdapter.CommandAvailable -= this.OnCommandAvailable;
             }
             // Dispose of all cameraAdapters
             foreach (ICameraAdapter cameraAdapter in adapters.Values)
@@ -236,7 +239,10 @@ namespace LandaTia.DirectPTZ
                 "Controller exception encountered: " + e.Message,
                 e.Cause);
             // Forward to attached ExceptionOccurred handlers
-            ExceptionOccurred(this, new ExceptionEventArgs(e.Cause));
+            if (ExceptionOccurred != null)
+            {
+                ExceptionOccurred(this, new ExceptionEventArgs(e.Cause));
+            }
         }
 
         /// <summary>
@@ -450,9 +456,9 @@ namespace LandaTia.DirectPTZ
                     string next = "";
                     while ((next = srFile.ReadLine()) != null)
                     {
-                        // Lines without exactly one '=' are skipped, so any value that itself
-                        // contains '=' is ignored.
-                        string[] splitLine = next.Split('=');
+                        // Lines without '=' are skipped; the value is everything after the
+                        // first '=', so it may itself contain '='.
+                        string[] splitLine = next.Split(new char[] { '=' }, 2);
                         if (splitLine.Length == 2)
                         {
                             string setting = splitLine[0];
@@ -492,10 +498,15 @@ namespace LandaTia.DirectPTZ
                                     view.Speed = Int32.Parse(value);
                                     break;
                                 case "cam":
-                                    // Camera fields are comma-separated with no escaping. A comma
-                                    // in a username or password gives a field count other than 6,
-                                    // and the line is silently skipped.
+                                    // Camera fields are comma-separated with no escaping. The
+                                    // interface is the last field, so the fields between the
+                                    // username and it are joined back into a password that holds
+                                    // commas; a comma in a username is still read as its end.
                                     splitLine = value.Split(',');
+                                    if (splitLine.Length > 6)
+                                    {
+                                        splitLine = new string[] { splitLine[0], splitLine[1], splitLine[2], splitLine[3], String.Join(",", splitLine, 4, splitLine.Length - 5), splitLine[splitLine.Length - 1] };
+                                    }
                                     if (splitLine.Length != 6)
                                     {
                                         break;
@@ -537,10 +548,10 @@ namespace LandaTia.DirectPTZ
             }
             catch {
                 // Any read or parse error resets to defaults, but settings and cameras read before
-                // the failure stay applied, except the camera list, which is cleared. Setting
-                // index 0 throws if either list is empty.
+                // the failure stay applied, except the camera list, which is cleared. With no
+                // serial ports the Port list is empty and is left without a selection.
                 view.Baud.SelectedIndex = 0;
-                view.Port.SelectedIndex = 0;
+                view.Port.SelectedIndex = view.Port.Items.Count > 0 ? 0 : -1;
                 view.Speed = 8;
                 view.Cameras.Clear();
                 this.CloseForwardingPort();

@@ -244,8 +244,8 @@ namespace LandaTia.DirectPTZ.Commands
         public override int GetHashCode()
         {
             // The hash uses only CameraID and PtzType, which is consistent with Equals because
-            // equal commands share both. It throws when CameraID is null.
-            int hashcode = this.CameraID.GetHashCode() + this.PtzType.GetHashCode();
+            // equal commands share both. A null CameraID counts as 0.
+            int hashcode = (this.CameraID == null ? 0 : this.CameraID.GetHashCode()) + this.PtzType.GetHashCode();
             return hashcode;
         }
     }

@@ -8,7 +8,7 @@ namespace CamCommandLine
 {
     /// <summary>
     /// Stand-in for the screen-capture tool: takes -codec and -outfile, then reads
-    /// commands on standard input ("p/n" pause, "x/n" stop) and logs each line.
+    /// commands on standard input ("p/n" pause, again resume, "x/n" stop) and logs each line.
     /// </summary>
     public static class Program
     {
@@ -44,10 +44,11 @@ namespace CamCommandLine
                 Console.WriteLine(String.Format("CamCommandLine: recording to {0}, codec {1}", logPath, codec));
 
                 string line;
+                bool paused = false;
                 while ((line = Console.In.ReadLine()) != null)
                 {
                     line = line.TrimEnd('\r');
-                    string meaning = line == "p/n" ? "pause" : line == "x/n" ? "stop" : "other";
+                    string meaning = line == "p/n" ? ((paused = !paused) ? "pause" : "resume") : line == "x/n" ? "stop" : "other";
                     log.WriteLine(String.Format("{0:HH:mm:ss} {1} ({2})", DateTime.Now, line, meaning));
                     Console.WriteLine(String.Format("CamCommandLine: {0} ({1})", line, meaning));
                     if (line == "x/n")

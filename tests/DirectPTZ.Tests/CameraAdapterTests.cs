@@ -1,6 +1,9 @@
+using System.Globalization;
 using System.Linq;
+using System.Threading;
 using LandaTia.DirectPTZ.Adapters.Cameras.Http;
 using LandaTia.DirectPTZ.Commands;
+using LandaTia.DirectPTZ.Configuration;
 using Xunit;
 
 namespace LandaTia.DirectPTZ.Tests
@@ -75,8 +78,52 @@ namespace LandaTia.DirectPTZ.Tests
                 Assert.Equal("/cgi-bin/com/ptz.cgi?continuouspantiltmove=4,-4", camera.Lines.Next());
                 adapter.SendCommand(Move(null, null, 0.3f, -0.2f));
                 Assert.Equal("/cgi-bin/com/ptz.cgi?continuouszoommove=60&rfocus=-5", camera.Lines.Next());
+                adapter.SendCommand(Move(0.5f, null));
+                Assert.Equal("/cgi-bin/com/ptz.cgi?continuouspantiltmove=25,0", camera.Lines.Next());
                 camera.Config.CheckBox = "False";
                 Assert.False(adapter.SendCommand(Move(0.5f, 0.5f)));
+            }
+        }
+
+        [Fact]
+        public void HttpCameraThatDoesNotAnswerIsDisabledWithNoWindowOpen()
+        {
+            CameraConfig config = StoppedCamera("CM-816");
+            new HttpCameraAdapter(config).Start();
+            Assert.Null(config.CheckBox);
+        }
+
+        /// <summary>
+        /// The config of a camera stand-in that has been stopped, so its port refuses connections.
+        /// </summary>
+        private static CameraConfig StoppedCamera(string interfaceName)
+        {
+            using (Camera camera = new Camera(interfaceName))
+            {
+                return camera.Config;
+            }
+        }
+
+        [Fact]
+        public void SonyMoveValuesAreSentAsTheCameraReadsThem()
+        {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            using (Camera camera = new Camera("Sony IPELA"))
+            {
+                SonyCameraAdapter adapter = new SonyCameraAdapter(camera.Config);
+                adapter.Start();
+                camera.Lines.Next();
+                try
+                {
+                    // Its decimal separator is a comma, as the camera's field separator is.
+                    Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                    adapter.SendCommand(Move(0.25f, null, null, -0.5f));
+                }
+                finally
+                {
+                    Thread.CurrentThread.CurrentCulture = culture;
+                }
+                Assert.Equal("/command/ptzf.cgi?ContinuousPanTiltZoom=12.5,,&Move=far,2", camera.Lines.Next());
             }
         }
 

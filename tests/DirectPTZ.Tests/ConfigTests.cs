@@ -49,7 +49,7 @@ namespace LandaTia.DirectPTZ.Tests
                 port = view.Port.Items[view.Port.Items.Count - 1].ToString();
                 DirectPTZView.codecSelect.SelectedIndex = 2;
                 view.Cameras.Add(new CameraConfig() { CheckBox = "True", ID = "1", IP = "127.0.0.1:8081", Username = "admin", Password = "secret", Interface = "CM-816" });
-                view.Cameras.Add(new CameraConfig() { CheckBox = "False", ID = "2", IP = "127.0.0.1:8084", Username = "root", Password = "pass", Interface = "ONVIF 2.X" });
+                view.Cameras.Add(new CameraConfig() { CheckBox = "False", ID = "2", IP = "127.0.0.1:8084", Username = "root", Password = "p=a,ss", Interface = "ONVIF 2.X" });
                 new DirectPTZController(view).SaveConfig("19200", port, port, "12", "False", view.Cameras);
             }
             using (DirectPTZView view = new DirectPTZView())
@@ -57,7 +57,7 @@ namespace LandaTia.DirectPTZ.Tests
                 Assert.Equal(new object[] { "19200", port, port, 12, 2 }, new object[] { view.Baud.SelectedItem, view.Port.SelectedItem, view.Port1.SelectedItem, view.Speed, DirectPTZView.codecSelect.SelectedIndex });
                 Assert.Equal(2, view.Cameras.Count);
                 CameraConfig camera = view.Cameras[1];
-                Assert.Equal("False,2,127.0.0.1:8084,root,pass,ONVIF 2.X", String.Join(",", camera.CheckBox, camera.ID, camera.IP, camera.Username, camera.Password, camera.Interface));
+                Assert.Equal("False,2,127.0.0.1:8084,root,p=a,ss,ONVIF 2.X", String.Join(",", camera.CheckBox, camera.ID, camera.IP, camera.Username, camera.Password, camera.Interface));
             }
         }
 

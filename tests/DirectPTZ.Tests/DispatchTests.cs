@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using LandaTia.DirectPTZ.Commands;
 using Xunit;
 
@@ -41,6 +42,21 @@ namespace LandaTia.DirectPTZ.Tests
                 Assert.Equal("Failed to process command.", rig.NextError());
                 keypad.Send(Move("9", 0.5f));
                 Assert.Equal("No matching camera found for ID '9'.", rig.NextError());
+            }
+        }
+
+        [Fact]
+        public void CommandsAreHandledOnceAfterAStopAndStart()
+        {
+            FakeKeypad keypad = new FakeKeypad();
+            using (Rig rig = new Rig("Sony IPELA", keypad))
+            {
+                rig.Controller.Stop();
+                Task.Run(() => rig.Controller.Start()).Wait();
+                keypad.Send(Move("9", 0.5f));
+                keypad.Send(Move("8", 0.5f));
+                Assert.Equal("No matching camera found for ID '9'.", rig.NextError());
+                Assert.Equal("No matching camera found for ID '8'.", rig.NextError());
             }
         }
 

@@ -1,3 +1,6 @@
+using System;
+using System.IO;
+using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using LandaTia.DirectPTZ.Adapters.Controllers.Joystick;
@@ -58,6 +61,23 @@ namespace LandaTia.DirectPTZ.Tests
             Assert.Equal(new object[] { PacketType.IO, "3", (byte)0x09, (byte)0x00, (byte)0x11 }, new object[] { io.Type, io.CameraID, io.Command, io.Data1, io.Data2 });
             JoystickPacket ptz = PacketCreator.CreatePacket(new byte[] { 0xA6, 0x04, 0x01, 0x32, 0xCE, 0x00, 0x00 });
             Assert.Equal(new object[] { PacketType.PTZ, "4", (byte)0x01, (byte)0x32, (byte)0xCE }, new object[] { ptz.Type, ptz.CameraID, ptz.Command, ptz.Data1, ptz.Data2 });
+            Assert.Equal("258", PacketCreator.CreatePacket(new byte[] { 0xA6, 0x02, 0x01, 0x32, 0xCE, 0x01, 0x00 }).CameraID);
+        }
+
+        [Fact]
+        public void PauseAndResumeBothReachTheCaptureTool()
+        {
+            byte[] pause = new byte[] { 0x7A, 0x02, 0x08, 0x00, 0x00, 0x5A, 0xDD };
+            MemoryStream input = new MemoryStream();
+            using (new DirectPTZView())
+            {
+                MyGlobals.myStreamWriter = new StreamWriter(input) { AutoFlush = true };
+                MyGlobals.edman = 0;
+                Assert.Null(PacketCreator.CreatePacket(pause));
+                Assert.Null(PacketCreator.CreatePacket(pause));
+                MyGlobals.edman = 1;
+            }
+            Assert.Equal(String.Format("p/n{0}p/n{0}", Environment.NewLine), Encoding.UTF8.GetString(input.ToArray()));
         }
 
         [Fact]

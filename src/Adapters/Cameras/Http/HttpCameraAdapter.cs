@@ -70,12 +70,17 @@ namespace LandaTia.DirectPTZ.Adapters.Cameras.Http
                     // Clearing CheckBox disables the camera, because SendPTZCommand only sends
                     // when it equals "True".
                     cameraConfig.CheckBox = null;
-                    // Form.ActiveForm is null whenever no form of the application has focus.
-                    Form.ActiveForm.Invoke((MethodInvoker)delegate
+                    // Form.ActiveForm is null whenever no form of the application has focus, so the
+                    // program's window shows the message then; with no window open none is shown.
+                    Form form = Form.ActiveForm ?? Application.OpenForms.OfType<DirectPTZView>().FirstOrDefault();
+                    if (form != null)
                     {
-                        Form.ActiveForm.Refresh();
-                        MessageBox.Show("Failed to initialize Http interface for camera ID " + cameraConfig.ID + " at IP " + cameraConfig.IP + ". Camera will be disabled.", @"Camera not responding");
-                    });
+                        form.Invoke((MethodInvoker)delegate
+                        {
+                            form.Refresh();
+                            MessageBox.Show("Failed to initialize Http interface for camera ID " + cameraConfig.ID + " at IP " + cameraConfig.IP + ". Camera will be disabled.", @"Camera not responding");
+                        });
+                    }
 
                 }
             }
@@ -102,11 +107,15 @@ namespace LandaTia.DirectPTZ.Adapters.Cameras.Http
                 {
                     Offline.camoffline = String.Format("Failed to initialize Http interface for camera {0}.", cameraConfig.IP);
                     cameraConfig.CheckBox = null;
-                    Form.ActiveForm.Invoke((MethodInvoker)delegate
+                    Form form = Form.ActiveForm ?? Application.OpenForms.OfType<DirectPTZView>().FirstOrDefault();
+                    if (form != null)
                     {
-                        Form.ActiveForm.Refresh();
-                        MessageBox.Show("Failed to initialize Http interface for camera ID " + cameraConfig.ID + " at IP " + cameraConfig.IP + ". Camera will be disabled.", @"Camera not responding");
-                    });
+                        form.Invoke((MethodInvoker)delegate
+                        {
+                            form.Refresh();
+                            MessageBox.Show("Failed to initialize Http interface for camera ID " + cameraConfig.ID + " at IP " + cameraConfig.IP + ". Camera will be disabled.", @"Camera not responding");
+                        });
+                    }
 
                 }
             }
@@ -212,9 +221,8 @@ namespace LandaTia.DirectPTZ.Adapters.Cameras.Http
 
             if (ptzCommand.Pan != null || ptzCommand.Tilt != null)
             {
-                // Pan and Tilt are both read with .Value, so a command that carries only one of
-                // them throws.
-                pan = (int)(ptzCommand.Pan.Value * PAN_TILT_MULT);
+                // A command that carries only one of Pan and Tilt sends 0 for the other.
+                pan = (int)((ptzCommand.Pan ?? 0) * PAN_TILT_MULT);
                 // Small nonzero speeds are raised to a magnitude of 4: pan 0.05 gives 2, which
                 // becomes 4.
                 if (pan != 0 && pan > -4 && pan < 4)
@@ -222,7 +230,7 @@ namespace LandaTia.DirectPTZ.Adapters.Cameras.Http
                     pan = pan < 0 ? -4 : 4;
                 }
 
-                tilt = (int)(ptzCommand.Tilt.Value * PAN_TILT_MULT);
+                tilt = (int)((ptzCommand.Tilt ?? 0) * PAN_TILT_MULT);
                 if (tilt != 0 && tilt > -4 && tilt < 4)
                 {
                     tilt = tilt < 0 ? -4 : 4;

@@ -5,6 +5,7 @@ using LandaTia.DirectPTZ.Configuration;
 using LandaTia.DirectPTZ.Commands;
 using System.Net;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 
 namespace LandaTia.DirectPTZ.Adapters.Cameras.Http
@@ -97,9 +98,9 @@ namespace LandaTia.DirectPTZ.Adapters.Cameras.Http
                     {
                         args = String.Format(
                         "ContinuousPanTiltZoom={0},{1},{2}",
-                        ptzCommand.Pan.HasValue ? (ptzCommand.Pan.Value * CONT_PAN_TILT_ZOOM_MULT).ToString() : "",
-                        ptzCommand.Tilt.HasValue ? (ptzCommand.Tilt.Value * CONT_PAN_TILT_ZOOM_MULT).ToString() : "",
-                        ptzCommand.Zoom.HasValue ? (ptzCommand.Zoom.Value * CONT_PAN_TILT_ZOOM_MULT).ToString() : "");
+                        ptzCommand.Pan.HasValue ? (ptzCommand.Pan.Value * CONT_PAN_TILT_ZOOM_MULT).ToString(CultureInfo.InvariantCulture) : "",
+                        ptzCommand.Tilt.HasValue ? (ptzCommand.Tilt.Value * CONT_PAN_TILT_ZOOM_MULT).ToString(CultureInfo.InvariantCulture) : "",
+                        ptzCommand.Zoom.HasValue ? (ptzCommand.Zoom.Value * CONT_PAN_TILT_ZOOM_MULT).ToString(CultureInfo.InvariantCulture) : "");
                         
                         
                     }
@@ -109,12 +110,13 @@ namespace LandaTia.DirectPTZ.Adapters.Cameras.Http
                     {
                         
 
-                        // Positive focus means near; the speed is the value times 4, so 0.5 gives
-                        // "&Move=near,2".
+                        // Positive focus means near; the speed is the value's magnitude times 4,
+                        // so 0.5 gives "&Move=near,2" and -0.5 gives "&Move=far,2".
                         args += String.Format(
+                        CultureInfo.InvariantCulture,
                         "&Move={0},{1}",
                         ptzCommand.Focus.Value > 0 ? "near" : "far",
-                        ptzCommand.Focus.Value * FOCUS_ZOOM_MOVE_MULT);
+                        Math.Abs(ptzCommand.Focus.Value) * FOCUS_ZOOM_MOVE_MULT);
                     }
                     
                     break;

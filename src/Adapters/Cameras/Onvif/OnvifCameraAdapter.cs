@@ -205,21 +205,22 @@ namespace LandaTia.DirectPTZ.Adapters.Cameras.Onvif
 
         /// <summary>
         /// Closes the clients in the reverse order of opening. A client that was never created is
-        /// null and skipped, so this can run after a Start that failed partway.
+        /// null and skipped, and one that a failed call left faulted is aborted, so this can run
+        /// after a Start that failed partway.
         /// </summary>
         public void Stop()
         {
             if (ptzClient != null)
             {
-                ptzClient.Close();
+                Close(ptzClient);
             }
             if (mediaClient != null)
             {
-                mediaClient.Close();
+                Close(mediaClient);
             }
             if (deviceClient != null)
             {
-                deviceClient.Close();
+                Close(deviceClient);
             }
         }
 
@@ -230,15 +231,30 @@ namespace LandaTia.DirectPTZ.Adapters.Cameras.Onvif
         {
             if (ptzClient != null)
             {
-                ptzClient.Close();
+                Close(ptzClient);
             }
             if (mediaClient != null)
             {
-                mediaClient.Close();
+                Close(mediaClient);
             }
             if (deviceClient != null)
             {
-                deviceClient.Close();
+                Close(deviceClient);
+            }
+        }
+
+        /// <summary>
+        /// Closes a client, or aborts it when its channel is faulted, because Close throws then.
+        /// </summary>
+        private static void Close(ICommunicationObject client)
+        {
+            if (client.State == CommunicationState.Faulted)
+            {
+                client.Abort();
+            }
+            else
+            {
+                client.Close();
             }
         }
 

@@ -105,9 +105,9 @@ namespace LandaTia.DirectPTZ.Adapters.Controllers.Joystick
             do
             {
                 // Remove top bytes until a header byte is at the top
-                while (bytes.Count > 0 && !VALID_HEADER_BYTES.Contains(bytes.Peek()))
+                lock (bytes)
                 {
-                    lock (bytes)
+                    while (bytes.Count > 0 && !VALID_HEADER_BYTES.Contains(bytes.Peek()))
                     {
                         bytes.Dequeue();
                     }

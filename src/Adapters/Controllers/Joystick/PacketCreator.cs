@@ -41,6 +41,8 @@ namespace LandaTia.DirectPTZ.Adapters.Controllers.Joystick
                 }
                 else if (MyGlobals.edman == 0 && MyGlobals.edmanpause == 0)
                 {
+                    // The same line toggles the capture process back out of its pause.
+                    MyGlobals.myStreamWriter.WriteLine("p/n");
                     DirectPTZView.m_objNotifyIcon.ShowBalloonTip(2000, null, "Screen Recording Resumed...", ToolTipIcon.Info);
                     MyGlobals.edmanpause = 1;
                     p = null;
@@ -109,7 +111,7 @@ namespace LandaTia.DirectPTZ.Adapters.Controllers.Joystick
                 case 0xA6:
                     p.Type = PacketType.PTZ;
                     // PTZ command
-                    p.CameraID = (((bytes[5]) << 8 & 0xFF) | bytes[1]).ToString();
+                    p.CameraID = (((bytes[5] & 0xFF) << 8) | bytes[1]).ToString();
                     p.Command = bytes[2];
                     p.Data1 = bytes[3];
                     p.Data2 = bytes[4];

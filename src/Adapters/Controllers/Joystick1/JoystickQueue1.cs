@@ -110,9 +110,9 @@ namespace LandaTia.DirectPTZ.Adapters.Controllers.Joystick1
                 // Skips bytes until the front byte is one of the header values, so a packet can
                 // start mid-stream after noise or a partial packet. When the queue runs empty the
                 // next check returns and the worker ends.
-                while (bytes.Count > 0 && VALID_HEADER_BYTES1.Contains(bytes.Peek()) == false)
+                lock (bytes)
                 {
-                    lock (bytes)
+                    while (bytes.Count > 0 && VALID_HEADER_BYTES1.Contains(bytes.Peek()) == false)
                     {
                         bytes.Dequeue();
                     }
