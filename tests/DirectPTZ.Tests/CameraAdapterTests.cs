@@ -88,20 +88,14 @@ namespace LandaTia.DirectPTZ.Tests
         [Fact]
         public void HttpCameraThatDoesNotAnswerIsDisabledWithNoWindowOpen()
         {
-            CameraConfig config = StoppedCamera("CM-816");
+            CameraConfig config;
+            // The stand-in is stopped first, so its port refuses the probe.
+            using (Camera camera = new Camera("CM-816"))
+            {
+                config = camera.Config;
+            }
             new HttpCameraAdapter(config).Start();
             Assert.Null(config.CheckBox);
-        }
-
-        /// <summary>
-        /// The config of a camera stand-in that has been stopped, so its port refuses connections.
-        /// </summary>
-        private static CameraConfig StoppedCamera(string interfaceName)
-        {
-            using (Camera camera = new Camera(interfaceName))
-            {
-                return camera.Config;
-            }
         }
 
         [Fact]
