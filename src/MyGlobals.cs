@@ -6,7 +6,7 @@ namespace LandaTia.DirectPTZ
     /// State shared by PacketCreator and the controller: the last forwarded preamble, the
     /// recording flags and the capture tool's standard input.
     /// </summary>
-    public static class MyGlobals
+    public static partial class MyGlobals
     {
         public static string DVRByte;
 

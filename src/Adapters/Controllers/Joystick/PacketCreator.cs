@@ -73,16 +73,16 @@ namespace LandaTia.DirectPTZ.Adapters.Controllers.Joystick
 
                     // Starts the capture tool with a codec taken from the view's selection and an
                     // output name built from the current time.
-                    MyGlobals1.myProcess.StartInfo.FileName = Application.StartupPath + "\\CamCapture\\CamCommandLine.exe";
-                    MyGlobals1.myProcess.StartInfo.WorkingDirectory = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile) + "\\Desktop\\Radius Screen Capture";
-                    MyGlobals1.myProcess.StartInfo.Arguments = "-codec \"" + Convert.ToString(DirectPTZView.codecSelect.SelectedItem).Replace("\"", "") + "\" -outfile AVI" + DateTime.Now.ToString("yyyyddMHHmmss");
-                    MyGlobals1.myProcess.StartInfo.RedirectStandardInput = true;
-                    MyGlobals1.myProcess.StartInfo.UseShellExecute = false;
-                    MyGlobals1.myProcess.StartInfo.CreateNoWindow = true;
-                    MyGlobals1.myProcess.Start();
+                    MyGlobals.myProcess.StartInfo.FileName = Application.StartupPath + "\\CamCapture\\CamCommandLine.exe";
+                    MyGlobals.myProcess.StartInfo.WorkingDirectory = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile) + "\\Desktop\\Radius Screen Capture";
+                    MyGlobals.myProcess.StartInfo.Arguments = "-codec \"" + Convert.ToString(DirectPTZView.codecSelect.SelectedItem).Replace("\"", "") + "\" -outfile AVI" + DateTime.Now.ToString("yyyyddMHHmmss");
+                    MyGlobals.myProcess.StartInfo.RedirectStandardInput = true;
+                    MyGlobals.myProcess.StartInfo.UseShellExecute = false;
+                    MyGlobals.myProcess.StartInfo.CreateNoWindow = true;
+                    MyGlobals.myProcess.Start();
                     // Later pause and stop lines go to this writer, so it has to be replaced on
                     // every start.
-                    MyGlobals.myStreamWriter = MyGlobals1.myProcess.StandardInput;
+                    MyGlobals.myStreamWriter = MyGlobals.myProcess.StandardInput;
 
 
 
