@@ -13,12 +13,12 @@ namespace LandaTia.DirectPTZ
         /// <summary>
         /// 1 while no recording runs, 0 while one does.
         /// </summary>
-        public static int edman = 1;
+        public static int notRecording = 1;
 
         /// <summary>
         /// 1 while a running recording is not paused, 0 while it is.
         /// </summary>
-        public static int edmanpause = 1;
+        public static int notPaused = 1;
 
         public static StreamWriter myStreamWriter;
     }

@@ -72,10 +72,10 @@ namespace LandaTia.DirectPTZ.Tests
             using (new DirectPTZView())
             {
                 MyGlobals.myStreamWriter = new StreamWriter(input) { AutoFlush = true };
-                MyGlobals.edman = 0;
+                MyGlobals.notRecording = 0;
                 Assert.Null(PacketCreator.CreatePacket(pause));
                 Assert.Null(PacketCreator.CreatePacket(pause));
-                MyGlobals.edman = 1;
+                MyGlobals.notRecording = 1;
             }
             Assert.Equal(String.Format("p/n{0}p/n{0}", Environment.NewLine), Encoding.UTF8.GetString(input.ToArray()));
         }

@@ -27,24 +27,24 @@ namespace LandaTia.DirectPTZ.Adapters.Controllers.Joystick
             // never forwarded as a command.
             if (bytes[0] == 0x7A && bytes[2] == 0x08 && bytes[5] == 0x5A && bytes[6] == 0xDD)
             {
-                // edman 0 means a recording is running; edmanpause then picks which way the toggle
-                // goes.
-                if (MyGlobals.edman == 0 && MyGlobals.edmanpause == 1)
+                // notRecording 0 means a recording is running; notPaused then picks which way the
+                // toggle goes.
+                if (MyGlobals.notRecording == 0 && MyGlobals.notPaused == 1)
                 {
                     // The capture process reads this line on its redirected standard input.
                     MyGlobals.myStreamWriter.WriteLine("p/n");
 
                     DirectPTZView.m_objNotifyIcon.ShowBalloonTip(2000, null, "Screen Recording Paused...", ToolTipIcon.Info);
-                    MyGlobals.edmanpause = 0;
+                    MyGlobals.notPaused = 0;
                     p = null;
                     return p;
                 }
-                else if (MyGlobals.edman == 0 && MyGlobals.edmanpause == 0)
+                else if (MyGlobals.notRecording == 0 && MyGlobals.notPaused == 0)
                 {
                     // The same line toggles the capture process back out of its pause.
                     MyGlobals.myStreamWriter.WriteLine("p/n");
                     DirectPTZView.m_objNotifyIcon.ShowBalloonTip(2000, null, "Screen Recording Resumed...", ToolTipIcon.Info);
-                    MyGlobals.edmanpause = 1;
+                    MyGlobals.notPaused = 1;
                     p = null;
                     return p;
 
@@ -60,15 +60,15 @@ namespace LandaTia.DirectPTZ.Adapters.Controllers.Joystick
             // running.
             if (bytes[0] == 0x7A && bytes[2] == 0x04 && bytes[5] == 0x5A && bytes[6] == 0xD9)
             {
-                if (MyGlobals.edman == 0)
+                if (MyGlobals.notRecording == 0)
                 {
                     MyGlobals.myStreamWriter.WriteLine("x/n");
-                    MyGlobals.edman = 1;
+                    MyGlobals.notRecording = 1;
                     DirectPTZView.m_objNotifyIcon.ShowBalloonTip(2000, null, "Screen Recording Stopped...", ToolTipIcon.Info);
                     p = null;
                     return p;
                 }
-                else if (MyGlobals.edman == 1)
+                else if (MyGlobals.notRecording == 1)
                 {
 
                     // Starts the capture tool with a codec taken from the view's selection and an
@@ -86,7 +86,7 @@ namespace LandaTia.DirectPTZ.Adapters.Controllers.Joystick
 
 
 
-                    MyGlobals.edman = 0;
+                    MyGlobals.notRecording = 0;
                     NotifyIcon m_objNotifyIcon = new NotifyIcon();
                     DirectPTZView.m_objNotifyIcon.ShowBalloonTip(2000, null, "Screen Recording Started...", ToolTipIcon.Info);
                     p = null;
