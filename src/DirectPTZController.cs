@@ -481,9 +481,9 @@ namespace LandaTia.DirectPTZ
                                     }
                                     break;
                                 case "port1":
-                                    if (view.Port1.Items.Contains(value))
+                                    if (view.DVRPort.Items.Contains(value))
                                     {
-                                        view.Port1.SelectedIndex = view.Port1.Items.IndexOf(value);
+                                        view.DVRPort.SelectedIndex = view.DVRPort.Items.IndexOf(value);
                                     }
                                     break;
                                 case "codec":
@@ -562,7 +562,7 @@ namespace LandaTia.DirectPTZ
         /// <summary>
         /// Saves the program configuration to the INI file.
         /// </summary>
-        public void SaveConfig(string baud, string port, string port1, string speed, string forward, IList<CameraConfig> cameras)
+        public void SaveConfig(string baud, string port, string dvrPort, string speed, string forward, IList<CameraConfig> cameras)
         {
             if (!Directory.Exists(INI_DIR))
             {
@@ -579,9 +579,9 @@ namespace LandaTia.DirectPTZ
                 {
                     configFile.WriteLine(String.Format("port={0}", port));
                 }
-                if (!String.IsNullOrEmpty(port1))
+                if (!String.IsNullOrEmpty(dvrPort))
                 {
-                    configFile.WriteLine(String.Format("port1={0}", port1));
+                    configFile.WriteLine(String.Format("port1={0}", dvrPort));
                 }
                 if (!String.IsNullOrEmpty(speed))
                 {

@@ -43,7 +43,7 @@ namespace LandaTia.DirectPTZ
             Baud = NewComboBox(new object[] { "2400", "4800", "9600", "19200", "38400", "57600", "115200" });
             Baud.SelectedItem = "9600";
             Port = NewComboBox(SerialPort.GetPortNames());
-            Port1 = NewComboBox(SerialPort.GetPortNames());
+            DVRPort = NewComboBox(SerialPort.GetPortNames());
             codecSelect = NewComboBox(new object[] { "Microsoft Video 1", "Xvid", "x264", "MJPEG" });
             m_objNotifyIcon = new NotifyIcon() { Icon = SystemIcons.Application, Text = "DirectPTZ", Visible = true };
 
@@ -64,7 +64,7 @@ namespace LandaTia.DirectPTZ
             FlowLayoutPanel settings = new FlowLayoutPanel() { Dock = DockStyle.Top, AutoSize = true };
             settings.Controls.AddRange(new Control[]
             {
-                NewLabel("Baud"), Baud, NewLabel("Port"), Port, NewLabel("DVR port"), Port1, forwardBox,
+                NewLabel("Baud"), Baud, NewLabel("Port"), Port, NewLabel("DVR port"), DVRPort, forwardBox,
                 NewLabel("Codec"), codecSelect, NewLabel("Speed"), speedBar, startupBox,
                 startButton, addButton, saveButton, deleteButton
             });
@@ -104,7 +104,7 @@ namespace LandaTia.DirectPTZ
         /// <summary>
         /// Gets the forwarding (DVR) port list.
         /// </summary>
-        public ComboBox Port1 { get; private set; }
+        public ComboBox DVRPort { get; private set; }
 
         /// <summary>
         /// Gets and sets the speed, 1 to 16.
@@ -190,7 +190,7 @@ namespace LandaTia.DirectPTZ
             controller.SaveConfig(
                 Convert.ToString(Baud.SelectedItem),
                 Convert.ToString(Port.SelectedItem),
-                Convert.ToString(Port1.SelectedItem),
+                Convert.ToString(DVRPort.SelectedItem),
                 Speed.ToString(),
                 forwardBox.Checked ? "True" : "False",
                 Cameras);
@@ -211,7 +211,7 @@ namespace LandaTia.DirectPTZ
             }
             try
             {
-                controller.OpenForwardingPort(Convert.ToString(Port1.SelectedItem), SelectedBaud());
+                controller.OpenForwardingPort(Convert.ToString(DVRPort.SelectedItem), SelectedBaud());
             }
             catch (Exception ex)
             {

@@ -54,7 +54,7 @@ namespace LandaTia.DirectPTZ.Tests
             }
             using (DirectPTZView view = new DirectPTZView())
             {
-                Assert.Equal(new object[] { "19200", port, port, 12, 2 }, new object[] { view.Baud.SelectedItem, view.Port.SelectedItem, view.Port1.SelectedItem, view.Speed, DirectPTZView.codecSelect.SelectedIndex });
+                Assert.Equal(new object[] { "19200", port, port, 12, 2 }, new object[] { view.Baud.SelectedItem, view.Port.SelectedItem, view.DVRPort.SelectedItem, view.Speed, DirectPTZView.codecSelect.SelectedIndex });
                 Assert.Equal(2, view.Cameras.Count);
                 CameraConfig camera = view.Cameras[1];
                 Assert.Equal("False,2,127.0.0.1:8084,root,p=a,ss,ONVIF 2.X", String.Join(",", camera.CheckBox, camera.ID, camera.IP, camera.Username, camera.Password, camera.Interface));
