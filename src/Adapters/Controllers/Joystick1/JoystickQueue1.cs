@@ -1,8 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using JoystickPacket1 = LandaTia.DirectPTZ.Adapters.Controllers.Joystick.JoystickPacket;
-using PacketCreator1 = LandaTia.DirectPTZ.Adapters.Controllers.Joystick.PacketCreator;
+using LandaTia.DirectPTZ.Adapters.Controllers.Joystick;
 
 
 namespace LandaTia.DirectPTZ.Adapters.Controllers.Joystick1
@@ -23,7 +22,7 @@ namespace LandaTia.DirectPTZ.Adapters.Controllers.Joystick1
         public JoystickQueue1()
         {
             bytes = new Queue<Byte>();
-            packets = new Queue<JoystickPacket1>();
+            packets = new Queue<JoystickPacket>();
             queueWorker = new BackgroundWorker();
             queueWorker.DoWork += this.GeneratePackets;
         }
@@ -66,7 +65,7 @@ namespace LandaTia.DirectPTZ.Adapters.Controllers.Joystick1
                 bytes.Enqueue(b);
             }
 
-            if (bytes.Count >= 7)
+            if (bytes.Count >= JoystickPacket.PACKET_SIZE)
             {
                 // Starts the worker only when it is idle. Bytes that arrive while it runs are
                 // picked up by its loop as long as seven or more remain.
@@ -80,9 +79,9 @@ namespace LandaTia.DirectPTZ.Adapters.Controllers.Joystick1
         /// De-queue the next available packet.
         /// </summary>
         //=============================================================
-        public JoystickPacket1 Dequeue()
+        public JoystickPacket Dequeue()
         {
-            JoystickPacket1 retVal;
+            JoystickPacket retVal;
 
             lock (packets)
             {
@@ -101,7 +100,7 @@ namespace LandaTia.DirectPTZ.Adapters.Controllers.Joystick1
         /// Packets start with one of these bytes, and any other byte at the front of the queue is
         /// discarded.
         /// </summary>
-        private static readonly List<Byte> VALID_HEADER_BYTES1 = new List<Byte>(new Byte[]{(Byte)0xA6, (Byte)0x7A});
+        private static readonly List<Byte> VALID_HEADER_BYTES = new List<Byte>(new Byte[]{JoystickPacket.HEADER_BYTE_PRIMARY, JoystickPacket.HEADER_BYTE_SECONDARY});
 
         private void GeneratePackets(Object sender, DoWorkEventArgs e)
         {
@@ -112,28 +111,28 @@ namespace LandaTia.DirectPTZ.Adapters.Controllers.Joystick1
                 // next check returns and the worker ends.
                 lock (bytes)
                 {
-                    while (bytes.Count > 0 && VALID_HEADER_BYTES1.Contains(bytes.Peek()) == false)
+                    while (bytes.Count > 0 && VALID_HEADER_BYTES.Contains(bytes.Peek()) == false)
                     {
                         bytes.Dequeue();
                     }
                 }
 
-                if (bytes.Count < 7)
+                if (bytes.Count < JoystickPacket.PACKET_SIZE)
                     return;
 
-                Byte[] packetBytes = new Byte[7];
+                Byte[] packetBytes = new Byte[JoystickPacket.PACKET_SIZE];
 
                 // The seven bytes are taken under one lock so Enqueue cannot add bytes between
                 // them while the packet is built.
                 lock (bytes)
                 {
-                    for (Int32 x = 0; x < 7; x++)
+                    for (Int32 x = 0; x < JoystickPacket.PACKET_SIZE; x++)
                     {
                         packetBytes[x] = bytes.Dequeue();
                     }
                 }
 
-                JoystickPacket1 p = PacketCreator1.CreatePacket(packetBytes);
+                JoystickPacket p = PacketCreator.CreatePacket(packetBytes);
 
                 // A null result drops those seven bytes completely. The loop then resyncs on the
                 // next header byte it finds.
@@ -150,13 +149,13 @@ namespace LandaTia.DirectPTZ.Adapters.Controllers.Joystick1
                         this.PacketAvailable(this, EventArgs.Empty);
                 }
             }
-            while (bytes.Count >= 7);
+            while (bytes.Count >= JoystickPacket.PACKET_SIZE);
         }
         #endregion
 
         #region Objects
         private Queue<Byte> bytes;					//Serial bytes
-        private Queue<JoystickPacket1> packets;		//Created packets, waiting to be handled
+        private Queue<JoystickPacket> packets;		//Created packets, waiting to be handled
         private BackgroundWorker queueWorker;		//Just in case..
         #endregion
     }
