@@ -18,7 +18,7 @@ namespace LandaTia.DirectPTZ.Adapters.Controllers.Joystick
 
             // Only 7-byte frames are accepted; any other length yields null before any byte is
             // indexed.
-            if (bytes.Length != 7)
+            if (bytes.Length != JoystickPacket.PACKET_SIZE)
             {
                 return null;
             }
@@ -36,8 +36,7 @@ namespace LandaTia.DirectPTZ.Adapters.Controllers.Joystick
 
                     DirectPTZView.m_objNotifyIcon.ShowBalloonTip(2000, null, "Screen Recording Paused...", ToolTipIcon.Info);
                     MyGlobals.notPaused = 0;
-                    p = null;
-                    return p;
+                    return null;
                 }
                 else if (MyGlobals.notRecording == 0 && MyGlobals.notPaused == 0)
                 {
@@ -45,15 +44,13 @@ namespace LandaTia.DirectPTZ.Adapters.Controllers.Joystick
                     MyGlobals.myStreamWriter.WriteLine("p/n");
                     DirectPTZView.m_objNotifyIcon.ShowBalloonTip(2000, null, "Screen Recording Resumed...", ToolTipIcon.Info);
                     MyGlobals.notPaused = 1;
-                    p = null;
-                    return p;
+                    return null;
 
                 }
                 else
                 {
                     DirectPTZView.m_objNotifyIcon.ShowBalloonTip(2000, null, "Please Start Screen Recording...", ToolTipIcon.Info);
-                    p = null;
-                    return p;
+                    return null;
                 }
             }
             // Protocol byte 0x04 frame: stops a running recording, or starts one when none is
@@ -65,8 +62,7 @@ namespace LandaTia.DirectPTZ.Adapters.Controllers.Joystick
                     MyGlobals.myStreamWriter.WriteLine("x/n");
                     MyGlobals.notRecording = 1;
                     DirectPTZView.m_objNotifyIcon.ShowBalloonTip(2000, null, "Screen Recording Stopped...", ToolTipIcon.Info);
-                    p = null;
-                    return p;
+                    return null;
                 }
                 else if (MyGlobals.notRecording == 1)
                 {
@@ -87,10 +83,8 @@ namespace LandaTia.DirectPTZ.Adapters.Controllers.Joystick
 
 
                     MyGlobals.notRecording = 0;
-                    NotifyIcon m_objNotifyIcon = new NotifyIcon();
                     DirectPTZView.m_objNotifyIcon.ShowBalloonTip(2000, null, "Screen Recording Started...", ToolTipIcon.Info);
-                    p = null;
-                    return p;
+                    return null;
                 }
             }
             // Reached only by frames that did not match either recording-control pattern.
