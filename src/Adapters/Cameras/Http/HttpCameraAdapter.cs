@@ -133,7 +133,7 @@ namespace LandaTia.DirectPTZ.Adapters.Cameras.Http
             throw new Exception(
                 String.Format(
                     "Command type '{0}' not currently supported or command data does not match type.",
-                    ((CommandType)command.CommandType)));
+                    command.CommandType));
         }
 
         private bool SendPTZCommand(PTZCommand ptzCommand)

@@ -69,7 +69,7 @@ namespace LandaTia.DirectPTZ.Adapters.Cameras.Http
             throw new Exception(
                 String.Format(
                     "Command type '{0}' not currently supported or command data does not match type.",
-                    ((Commands.CommandType)command.CommandType)));
+                    command.CommandType));
         }
 
         private bool SendPTZCommand(PTZCommand ptzCommand)
@@ -198,10 +198,8 @@ namespace LandaTia.DirectPTZ.Adapters.Cameras.Http
             request.PreAuthenticate = true;
 
 
-            var timer = new Stopwatch();
             DirectPTZLog.AppLog.Debug(@"\nCalling GetResponse().");
-            timer.Start();
-            var response = request.GetResponse() as System.Net.HttpWebResponse;
+            var response = request.GetResponse();
             response.Close();
            
 

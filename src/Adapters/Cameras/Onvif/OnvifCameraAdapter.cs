@@ -58,7 +58,7 @@ namespace LandaTia.DirectPTZ.Adapters.Cameras.Onvif
                 // The result is unused. This is the first request to the device service, so an
                 // unreachable camera or bad credentials fail inside this try and get the wrapped
                 // message.
-                var time = deviceClient.GetSystemDateAndTime();
+                deviceClient.GetSystemDateAndTime();
             }
             catch (Exception e)
             {
@@ -70,7 +70,7 @@ namespace LandaTia.DirectPTZ.Adapters.Cameras.Onvif
             var media = deviceClient.GetCapabilities(new[] { DeviceManagement.CapabilityCategory.Media }).Media;
             var ptz = deviceClient.GetCapabilities(new[] { DeviceManagement.CapabilityCategory.PTZ }).PTZ;
 
-            if (media == null || ptz == null || string.IsNullOrEmpty(media.XAddr) || string.IsNullOrEmpty((ptz.XAddr)))
+            if (media == null || ptz == null || string.IsNullOrEmpty(media.XAddr) || string.IsNullOrEmpty(ptz.XAddr))
             {
                 throw new Exception(String.Format("ONVIF Media and/or PTZ capabilities are not supported on the camera at {0}.", cameraConfig.IP));
             }
@@ -145,7 +145,7 @@ namespace LandaTia.DirectPTZ.Adapters.Cameras.Onvif
                 deviceClient = new DeviceManagement.DeviceClient(deviceBinding, serviceUrl);
                 deviceClient.Endpoint.Behaviors.Add(new OnvifSecurityBehavior { Username = cameraConfig.Username, Password = cameraConfig.Password });
                 deviceClient.Open();
-                var time = deviceClient.GetSystemDateAndTime();
+                deviceClient.GetSystemDateAndTime();
             }
             catch (Exception e)
             {
@@ -155,7 +155,7 @@ namespace LandaTia.DirectPTZ.Adapters.Cameras.Onvif
             var media = deviceClient.GetCapabilities(new[] { DeviceManagement.CapabilityCategory.Media }).Media;
             var ptz = deviceClient.GetCapabilities(new[] { DeviceManagement.CapabilityCategory.PTZ }).PTZ;
 
-            if (media == null || ptz == null || string.IsNullOrEmpty(media.XAddr) || string.IsNullOrEmpty((ptz.XAddr)))
+            if (media == null || ptz == null || string.IsNullOrEmpty(media.XAddr) || string.IsNullOrEmpty(ptz.XAddr))
             {
                 throw new Exception(String.Format("ONVIF Media and/or PTZ capabilities are not supported on the camera at {0}.", cameraConfig.IP));
             }
