@@ -34,7 +34,7 @@ namespace LandaTia.DirectPTZ.Adapters.Cameras.Http
         }
         public static class cams
         {
-            public static string camID;
+            public static string camCheckBox;
         }
 
         private string left;
@@ -49,9 +49,9 @@ namespace LandaTia.DirectPTZ.Adapters.Cameras.Http
 
         public void Start()
         {
-            // The shared camID is overwritten by every adapter that starts, so it only reflects
-            // the last one.
-            HttpCameraAdapter.cams.camID = cameraConfig.CheckBox;
+            // The shared camCheckBox is overwritten by every adapter that starts, so it only
+            // reflects the last one.
+            HttpCameraAdapter.cams.camCheckBox = cameraConfig.CheckBox;
 
             ptzUrl = string.Format(HTTP_PTZ_URL_STANDARD_FORMAT, cameraConfig.IP);
             // Only cameras whose CheckBox is the string "True" are probed; all others are left
@@ -90,7 +90,7 @@ namespace LandaTia.DirectPTZ.Adapters.Cameras.Http
         /// </summary>
         public void Start1()
         {
-            HttpCameraAdapter.cams.camID = cameraConfig.CheckBox;
+            HttpCameraAdapter.cams.camCheckBox = cameraConfig.CheckBox;
 
             ptzUrl = string.Format(HTTP_PTZ_URL_STANDARD_FORMAT, cameraConfig.IP);
             if (cameraConfig.CheckBox == "True")
