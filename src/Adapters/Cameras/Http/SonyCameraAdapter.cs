@@ -4,7 +4,6 @@ using System.Text;
 using LandaTia.DirectPTZ.Configuration;
 using LandaTia.DirectPTZ.Commands;
 using System.Net;
-using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 
